@@ -318,8 +318,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
                     }
 
                     //создаем regex по маске
-                    string rmask = (filemask ?? "*.*").Trim();
-                    Regex regex = new Regex("^" + rmask.Replace("*", ".*") + "$");
+                    string rmask = string.IsNullOrWhiteSpace(filemask) ? "*.*" : filemask.Trim();
+                    Regex regex = new Regex("^" + Regex.Escape(rmask).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase);
 
                     try
                     {
@@ -440,8 +440,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
                     }
 
                     //выбираем файлы по масе согласно настройкам
-                    var asteriskfilemask = (filemask ?? "*.*").Trim();
-                    Regex regex = new Regex("^" + asteriskfilemask.Replace("*", ".*") + "$");
+                    var asteriskfilemask = string.IsNullOrWhiteSpace(filemask) ? "*.*" : filemask.Trim();
+                    Regex regex = new Regex("^" + Regex.Escape(asteriskfilemask).Replace("\\*", ".*").Replace("\\?", ".") + "$", RegexOptions.IgnoreCase);
                     foreach (var f in ftpfiles)
                     {
                         //по настроить filemask проверяем ftppath

@@ -48,10 +48,11 @@ public static class FolderHelper
             //pattern
             var folder = fileFolder;
             var pattern = "*.*";
-            if (folder.LastIndexOf('.') > folder.LastIndexOf('\\'))
+            var separator = folder.LastIndexOfAny(new[] { '\\', '/' });
+            if (separator >= 0 && folder.LastIndexOf('.') > separator)
             {
-                pattern = folder[(folder.LastIndexOf('\\') + 1)..];
-                folder = folder[..folder.LastIndexOf('\\')];
+                pattern = folder[(separator + 1)..];
+                folder = folder[..separator];
             }
 
             if (showDebugInfo)

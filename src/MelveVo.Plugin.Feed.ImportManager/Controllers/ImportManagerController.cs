@@ -47,7 +47,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Controllers
         private readonly TestDataPlugin _testDataPlugin;
 
         private bool _showDebugInfo;
-        private readonly FNSLogger _fnsLogger;
+        private readonly ZENDATRALogger _fnsLogger;
 
         #endregion
 
@@ -76,7 +76,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Controllers
             _testDataPlugin = new TestDataPlugin();
 
             _showDebugInfo = _importManagerSettings.showDebugInfo;
-            _fnsLogger = new FNSLogger(_showDebugInfo);
+            _fnsLogger = new ZENDATRALogger(_showDebugInfo);
         }
         #endregion
 

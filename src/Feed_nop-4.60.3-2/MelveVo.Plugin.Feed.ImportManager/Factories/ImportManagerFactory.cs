@@ -3,6 +3,7 @@ using MelveVo.Plugin.Feed.ImportManager.Domain;
 using MelveVo.Plugin.Feed.ImportManager.Extentions;
 using MelveVo.Plugin.Feed.ImportManager.Models;
 using MelveVo.Plugin.Feed.ImportManager.Services;
+using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Infrastructure;
 using Microsoft.AspNetCore.Mvc.Rendering;
 using Microsoft.AspNetCore.Mvc.Routing;

@@ -660,7 +660,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                 var seName = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("SeName"))?.Value;
                                 if (newItem || !string.IsNullOrWhiteSpace(seName))
                                 {
-                                    var resSeName = await this.SaveSeNameAsync<Product>(importTemplate, product, seName, product.Name);
+                                    var resSeName = await this.SaveSeNameAsync<Product>(importTemplate, product, seName, product.Name, 0);
                                     debug.AppendLine($"    SaveSeName source seName='{seName}', saved seName={resSeName}");
                                     importEntity = true;
                                 }

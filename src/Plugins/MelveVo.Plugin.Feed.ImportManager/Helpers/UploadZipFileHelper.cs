@@ -17,7 +17,7 @@ public static class UploadZipFileHelper
         var files = new List<string>();
         var importManagerSettings = EngineContext.Current.Resolve<ImportManagerSettings>();
         var showDebugInfo = importManagerSettings.showDebugInfo;
-        var logger =  new FNSLogger(showDebugInfo);
+        var logger =  new ZENDATRALogger(showDebugInfo);
         var fileProvider = EngineContext.Current.Resolve<INopFileProvider>();
         var importFolder = fileProvider.Combine(fileProvider.MapPath(@"~/Plugins/MelveVo.ImportManager"), "Import");
         var importfile = fileProvider.Combine(importFolder, CreateImportFileName(importTemplate));
@@ -100,7 +100,7 @@ public static class UploadZipFileHelper
         byte[] data;
         var importManagerSettings = EngineContext.Current.Resolve<ImportManagerSettings>();
         var showDebugInfo = importManagerSettings.showDebugInfo;
-        var logger = new FNSLogger(showDebugInfo);
+        var logger = new ZENDATRALogger(showDebugInfo);
         var fileProvider = EngineContext.Current.Resolve<INopFileProvider>();
         try
         {

@@ -14,7 +14,6 @@ using Nop.Services.Seo;
 using Nop.Services.Stores;
 using Nop.Core.Domain.Media;
 using MelveVo.Plugin.Feed.ImportManager.Domain;
-using MelveVo.Plugin.Feed.ImportManager.File;
 using MelveVo.Plugin.Feed.ImportManager.Extentions;
 
 namespace MelveVo.Plugin.Feed.ImportManager.Core

@@ -13,7 +13,6 @@ using Nop.Services.Seo;
 using Nop.Services.Stores;
 using MelveVo.Plugin.Feed.ImportManager.Domain;
 using MelveVo.Plugin.Feed.ImportManager.Extentions;
-using MelveVo.Plugin.Feed.ImportManager.File;
 
 namespace MelveVo.Plugin.Feed.ImportManager.Core
 {

@@ -1,0 +1,20 @@
+// Stand-in for nopCommerce 4.60 (Nop.Core): an attribute control type.
+namespace Nop.Core.Domain.Catalog
+{
+    /// <summary>
+    /// Represents an attribute control type
+    /// </summary>
+    public enum AttributeControlType
+    {
+        DropdownList = 1,
+        RadioList = 2,
+        Checkboxes = 3,
+        TextBox = 4,
+        MultilineTextbox = 10,
+        Datepicker = 20,
+        FileUpload = 30,
+        ColorSquares = 40,
+        ImageSquares = 45,
+        ReadonlyCheckboxes = 50
+    }
+}
