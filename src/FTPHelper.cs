@@ -473,7 +473,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
                             //из folder+filepath выделяем имя файла, проверяем по маске
                             GetFolderAndFile(f, out string _, out string file);
 
-                            if (file.Equals(filemask, StringComparison.InvariantCultureIgnoreCase) || regex.IsMatch(ff))
+                            if (file.Equals(filemask, StringComparison.InvariantCultureIgnoreCase) || regex.IsMatch(file))
                             {
                                 files.Add(file);
                             }                                

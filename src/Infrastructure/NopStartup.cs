@@ -38,6 +38,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Infrastructure
             services.AddTransient<IImportManufacturerService, ImportManufacturerService>();
             services.AddTransient<IImportProductAttributeService, ImportProductAttributeService>();
             services.AddTransient<IImportSpecificationService, ImportSpecificationService>();
+            services.AddTransient<IImportCategoryService, ImportCategoryService>();
             services.AddScoped<ImportLocalizedEntityService>();
 
             services.AddHttpClient<TaskHttpClient>().WithIgnoreSSL();

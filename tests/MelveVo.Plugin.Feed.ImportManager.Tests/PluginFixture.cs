@@ -2,11 +2,10 @@ using MelveVo.Plugin.Feed.ImportManager;
 using MelveVo.Plugin.Feed.ImportManager.Domain;
 using MelveVo.Plugin.Feed.ImportManager.Helpers;
 using MelveVo.Plugin.Feed.ImportManager.Services;
-using Microsoft.Extensions.Configuration;
-using Microsoft.Extensions.DependencyInjection;
+using System.Net;
+using Microsoft.AspNetCore.Builder;
 using Nop.Core.Infrastructure;
-using Nop.Services.Installation;
-using Nop.Web.Framework.Infrastructure.Extensions;
+using Nop.Web;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -14,28 +13,42 @@ using Xunit;
 namespace MelveVo.Plugin.Feed.ImportManager.Tests;
 
 /// <summary>
-/// Joins the stand-in's services and the plug-in in one container, as the host does, and installs the plug-in
+/// Starts the stand-in site in-process on a loopback port once for the whole run (it seeds and installs the plug-in);
+/// EngineContext.Current then resolves from the site's services
 /// </summary>
 public class PluginFixture : IAsyncLifetime
 {
+    private WebApplication _app;
+
+    /// <summary>Content root of the site, where INopFileProvider.MapPath("~/...") points</summary>
     public string WebRoot { get; } = Directory.CreateTempSubdirectory("importmanager-").FullName;
+
+    /// <summary>The site's address, with a trailing '/'</summary>
+    public string BaseUrl { get; private set; }
+
+    /// <summary>Client of the site: cookies kept, redirects not followed</summary>
+    public HttpClient Client { get; private set; }
 
     public async Task InitializeAsync()
     {
-        var configuration = new ConfigurationBuilder().Build();
-        var services = new ServiceCollection();
-        services.AddLogging();
-        services.AddNopStandIn(configuration, WebRoot, typeof(ImportManagerPlugin).Assembly);
-        services.BuildServiceProvider().UseNopEngine();
-
-        await EngineContext.Current.Resolve<IInstallationService>().InstallRequiredDataAsync("http://127.0.0.1/");
-        await EngineContext.Current.Resolve<ImportManagerPlugin>().InstallAsync();
+        _app = await NopWebHost.StartAsync(new[] { "--urls", "http://127.0.0.1:0" }, WebRoot);
+        BaseUrl = _app.Urls.First().TrimEnd('/') + "/";
+        Client = new HttpClient(new HttpClientHandler { CookieContainer = new CookieContainer(), AllowAutoRedirect = false })
+        {
+            BaseAddress = new Uri(BaseUrl)
+        };
     }
 
-    public Task DisposeAsync()
+    public async Task DisposeAsync()
     {
+        Client?.Dispose();
+        if (_app != null)
+        {
+            await _app.StopAsync();
+            await _app.DisposeAsync();
+        }
+
         Directory.Delete(WebRoot, true);
-        return Task.CompletedTask;
     }
 
     /// <summary>

@@ -268,8 +268,15 @@ namespace MelveVo.Plugin.Feed.ImportManager.Services.Helpers
                     specificationService.ClearVariables();
                     return async row => await specificationService.ImportEntityAsync(importTemplate, row);
 
+                case EntityType.Category:
+                case EntityType.LocalizedCategory:
+                case EntityType.StoreMappingCategory:
+                case EntityType.AclMappingCategory:
+                    var categoryService = EngineContext.Current.Resolve<IImportCategoryService>();
+                    categoryService.ClearVariables();
+                    return async row => await categoryService.ImportEntityAsync(importTemplate, row);
+
                 default:
-                    //the Category group has no import service yet
                     errors.Add($"Error. The entity type '{importTemplate.EntityType}' is not supported.");
                     return null;
             }

@@ -524,7 +524,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
             {
                 if (sqlServerVersion14Only)
                 {
-                    var pictures = await _pictureBinaryRepository.Table.Select(pb => pb).ToListAsync();
+                    var pictures = await _pictureBinaryRepository.Table.Where(pb => unknownPicturesIds.Contains(pb.PictureId)).ToListAsync();
                     foreach (var p in pictures)
                     {
                         var hashOld = CreateHash(p.BinaryData.ToArray(), DefaultHashAlgorithm);

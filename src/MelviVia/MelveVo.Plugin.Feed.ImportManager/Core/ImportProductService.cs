@@ -666,7 +666,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                 }
                                 
                                 var (categories, errorMessage4) = await GetCategoriesByIdAsync(row);
-                                errorMessage = errorMessage4;
+                                errorMessage += errorMessage4;
                                 if (!string.IsNullOrWhiteSpace(errorMessage4))
                                 {
                                     debug.AppendLine($"    error (GetCategoryById) '{errorMessage4}'");
@@ -695,7 +695,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                         }
                                     }
                                     var (manufacturers, errorMessage5) = await GetManufacturersByIdAsync(row);
-                                    errorMessage = errorMessage5;
+                                    errorMessage += errorMessage5;
                                     if (!string.IsNullOrWhiteSpace(errorMessage5))
                                     {
                                         debug.AppendLine($"    error (GetManufacturerById) '{errorMessage5}'");
@@ -735,7 +735,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                         }
 
                                         var (discounts, errorMessage6) = await GetDiscountsByIdAsync(row, DiscountType.AssignedToSkus);
-                                        errorMessage = errorMessage6;
+                                        errorMessage += errorMessage6;
                                         if (!string.IsNullOrWhiteSpace(errorMessage6))
                                         {
                                             debug.AppendLine($"    error (GetDiscountsById) '{errorMessage6}'");
@@ -901,7 +901,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
                                             var updateDownload = false;
                                             var (download, errorMessage8) = await ImportDownloadAsync(row, "Download");
-                                            errorMessage = errorMessage8;
+                                            errorMessage += errorMessage8;
                                             if (!string.IsNullOrWhiteSpace(errorMessage8))
                                             {
                                                 debug.AppendLine($"    error (Import Download) '{errorMessage8}'");
@@ -922,7 +922,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                                     debug.AppendLine($"    created Download.Id='{download.Id}'");
                                                 }
                                                 (download, errorMessage8) = await ImportDownloadAsync(row, "SampleDownload");
-                                                errorMessage = errorMessage8;
+                                                errorMessage += errorMessage8;
                                                 if (!string.IsNullOrWhiteSpace(errorMessage8))
                                                 {
                                                     debug.AppendLine($"    error (Import SampleDownload) '{errorMessage8}'");

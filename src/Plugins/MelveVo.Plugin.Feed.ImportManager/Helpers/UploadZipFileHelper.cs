@@ -49,10 +49,11 @@ public static class UploadZipFileHelper
                     foreach (var entry in zipArchive.Entries)
                     {
                         var filePath = fileProvider.Combine(unZipFolder, entry.FullName);
-                        if (!Path.GetFullPath(filePath).StartsWith(unZipRoot, StringComparison.Ordinal))
+                        if (!Path.GetFullPath(filePath).StartsWith(unZipRoot, StringComparison.Ordinal) || string.IsNullOrEmpty(entry.Name))
                         {
                             continue;
                         }
+                        fileProvider.CreateDirectory(Path.GetDirectoryName(filePath));
                         entry.ExtractToFile(filePath, true);
                         switch (importTemplate.ImportFileType)
                         {

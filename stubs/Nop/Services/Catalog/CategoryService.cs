@@ -1,5 +1,6 @@
 // Stand-in for nopCommerce 4.60 (Nop.Services): category service over the in-memory repositories.
 using Nop.Core.Domain.Catalog;
+using Nop.Core.Domain.Discounts;
 using Nop.Data;
 
 namespace Nop.Services.Catalog
@@ -12,15 +13,19 @@ namespace Nop.Services.Catalog
         #region Fields
 
         private readonly IRepository<Category> _categoryRepository;
+        private readonly IRepository<DiscountCategoryMapping> _discountCategoryMappingRepository;
         private readonly IRepository<ProductCategory> _productCategoryRepository;
 
         #endregion
 
         #region Ctor
 
-        public CategoryService(IRepository<Category> categoryRepository, IRepository<ProductCategory> productCategoryRepository)
+        public CategoryService(IRepository<Category> categoryRepository,
+            IRepository<DiscountCategoryMapping> discountCategoryMappingRepository,
+            IRepository<ProductCategory> productCategoryRepository)
         {
             _categoryRepository = categoryRepository;
+            _discountCategoryMappingRepository = discountCategoryMappingRepository;
             _productCategoryRepository = productCategoryRepository;
         }
 
@@ -31,6 +36,16 @@ namespace Nop.Services.Catalog
         public virtual async Task<Category> GetCategoryByIdAsync(int categoryId)
         {
             return await _categoryRepository.GetByIdAsync(categoryId);
+        }
+
+        public virtual async Task InsertCategoryAsync(Category category)
+        {
+            await _categoryRepository.InsertAsync(category);
+        }
+
+        public virtual async Task UpdateCategoryAsync(Category category)
+        {
+            await _categoryRepository.UpdateAsync(category);
         }
 
         public virtual async Task<IList<ProductCategory>> GetProductCategoriesByProductIdAsync(int productId, bool showHidden = false)
@@ -58,6 +73,21 @@ namespace Nop.Services.Catalog
         public virtual async Task DeleteProductCategoryAsync(ProductCategory productCategory)
         {
             await _productCategoryRepository.DeleteAsync(productCategory);
+        }
+
+        public virtual async Task<DiscountCategoryMapping> GetDiscountAppliedToCategoryAsync(int categoryId, int discountId)
+        {
+            return _discountCategoryMappingRepository.Table.FirstOrDefault(m => m.EntityId == categoryId && m.DiscountId == discountId);
+        }
+
+        public virtual async Task InsertDiscountCategoryMappingAsync(DiscountCategoryMapping discountCategoryMapping)
+        {
+            await _discountCategoryMappingRepository.InsertAsync(discountCategoryMapping);
+        }
+
+        public virtual async Task DeleteDiscountCategoryMappingAsync(DiscountCategoryMapping discountCategoryMapping)
+        {
+            await _discountCategoryMappingRepository.DeleteAsync(discountCategoryMapping);
         }
 
         #endregion

@@ -166,7 +166,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                     string seName = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("SeName"))?.Value;
                     if (newItem || !string.IsNullOrWhiteSpace(seName))
                     {                        
-                        string retval = await this.SaveSeNameAsync<Manufacturer>(importTemplate, manufacturer, seName, seName, 0);
+                        string retval = await this.SaveSeNameAsync<Manufacturer>(importTemplate, manufacturer, seName, manufacturer.Name, 0);
                         debug.AppendLine($"    SaveSeName source seName='{seName}', saved seName={retval}");
                     }
                     break;

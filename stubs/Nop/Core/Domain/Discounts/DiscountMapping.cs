@@ -30,4 +30,13 @@ namespace Nop.Core.Domain.Discounts
         /// <summary>Gets or sets the manufacturer identifier</summary>
         public override int EntityId { get; set; }
     }
+
+    /// <summary>
+    /// Represents a discount-category mapping
+    /// </summary>
+    public partial class DiscountCategoryMapping : DiscountMapping
+    {
+        /// <summary>Gets or sets the category identifier</summary>
+        public override int EntityId { get; set; }
+    }
 }

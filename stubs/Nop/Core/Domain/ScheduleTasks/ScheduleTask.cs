@@ -11,5 +11,8 @@ namespace Nop.Core.Domain.ScheduleTasks
         public string Type { get; set; }
         public bool Enabled { get; set; }
         public bool StopOnError { get; set; }
+        public DateTime? LastStartUtc { get; set; }
+        public DateTime? LastEndUtc { get; set; }
+        public DateTime? LastSuccessUtc { get; set; }
     }
 }
