@@ -194,6 +194,34 @@ public class AdminPagesTests
     }
 
     [Fact]
+    public async Task ReportsAreListedThenDeletedOneSelectedAndAll()
+    {
+        var template = await _fixture.CreateTemplateAsync(new ImportTemplate { Name = "reports" });
+        var reports = new List<ImportReport>();
+        foreach (var level in new[] { ReportLevel.Success, ReportLevel.Error, ReportLevel.Error, ReportLevel.Success })
+        {
+            var report = new ImportReport { ImportTemplateId = template.Id, ReportLevel = level, CreatedOnUtc = DateTime.UtcNow, FullMessage = "run" };
+            await Service.InsertImportReportAsync(report);
+            reports.Add(report);
+        }
+        async Task<IList<int>> idsAsync() => (await PostJsonAsync("ImportReportList", ("ImportTemplateId", template.Id.ToString()), ("Start", "0"), ("Length", "100")))
+            .GetProperty("Data").EnumerateArray().Select(report => report.GetProperty("Id").GetInt32()).OrderBy(id => id).ToList();
+
+        Assert.Equal(reports.Select(report => report.Id), await idsAsync());
+        var errors = await PostJsonAsync("LogList", ("ReportLevelId", ((int)ReportLevel.Error).ToString()), ("Start", "0"), ("Length", "100"));
+        Assert.Equal(new[] { "Error" }, errors.GetProperty("Data").EnumerateArray().Select(report => report.GetProperty("ReportLevel").GetString()).Distinct());
+
+        await PostJsonAsync("ImportReportDelete", ("id", reports[0].Id.ToString()));
+        Assert.Equal(reports.Skip(1).Select(report => report.Id), await idsAsync());
+
+        await PostJsonAsync("DeleteSelectedReports", ("selectedIds", reports[1].Id.ToString()), ("selectedIds", reports[2].Id.ToString()));
+        Assert.Equal(new[] { reports[3].Id }, await idsAsync());
+
+        AssertRedirect(await _fixture.Client.PostAsync(URL + "LogList", Form(("clearallreports", ""))), "/Admin/ImportManager/LogList");
+        Assert.Empty(await Service.GetAllImportReportsAsync());
+    }
+
+    [Fact]
     public async Task SettingsPageShowsStoreUrlAndSavesSettings()
     {
         var settingService = EngineContext.Current.Resolve<ISettingService>();

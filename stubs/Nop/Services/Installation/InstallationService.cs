@@ -17,6 +17,7 @@ namespace Nop.Services.Installation
         private readonly IRepository<CustomerCustomerRoleMapping> _customerCustomerRoleMappingRepository;
         private readonly IRepository<CustomerRole> _customerRoleRepository;
         private readonly IRepository<Language> _languageRepository;
+        private readonly IRepository<LocaleStringResource> _localeStringResourceRepository;
         private readonly IRepository<Store> _storeRepository;
 
         #endregion
@@ -27,12 +28,14 @@ namespace Nop.Services.Installation
             IRepository<CustomerCustomerRoleMapping> customerCustomerRoleMappingRepository,
             IRepository<CustomerRole> customerRoleRepository,
             IRepository<Language> languageRepository,
+            IRepository<LocaleStringResource> localeStringResourceRepository,
             IRepository<Store> storeRepository)
         {
             _customerRepository = customerRepository;
             _customerCustomerRoleMappingRepository = customerCustomerRoleMappingRepository;
             _customerRoleRepository = customerRoleRepository;
             _languageRepository = languageRepository;
+            _localeStringResourceRepository = localeStringResourceRepository;
             _storeRepository = storeRepository;
         }
 
@@ -55,7 +58,19 @@ namespace Nop.Services.Installation
                 DisplayOrder = 1
             });
 
-            await _languageRepository.InsertAsync(new Language { Name = "English", LanguageCulture = "en-US", Published = true, DisplayOrder = 1 });
+            var english = new Language { Name = "English", LanguageCulture = "en-US", Published = true, DisplayOrder = 1 };
+            await _languageRepository.InsertAsync(english);
+
+            //the few of nopCommerce's own English resources that the plug-in reads
+            await _localeStringResourceRepository.InsertAsync(new Dictionary<string, string>
+            {
+                ["Admin.AccessDenied.Description"] = "You do not have permission to perform the selected operation.",
+                ["Admin.Catalog.Products.Fields.Warehouse.None"] = "None",
+                ["Admin.Catalog.Products.RelatedProducts.Fields.DisplayOrder"] = "Display order",
+                ["Admin.Common.All"] = "All",
+                ["Admin.Plugins.Saved"] = "The plugin has been saved.",
+                ["Admin.System.Log.Cleared"] = "The log has been cleared."
+            }.Select(resource => new LocaleStringResource { LanguageId = english.Id, ResourceName = resource.Key, ResourceValue = resource.Value }).ToList());
 
             var administrators = new CustomerRole
             {
