@@ -74,7 +74,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
                                 return ((Download)null, errorMessage);
                             }
                             fileBinary = await fileProvider.ReadAllBytesAsync(downloadKey.Value);
-                            fileName = $"{fileProvider.GetFileNameWithoutExtension(downloadKey.Value)}.{fileProvider.GetFileExtension(downloadKey.Value)}";
+                            fileName = $"{fileProvider.GetFileNameWithoutExtension(downloadKey.Value)}{fileProvider.GetFileExtension(downloadKey.Value)}";
                         };
                     }
                     catch (Exception ex)

@@ -113,6 +113,8 @@ public class AdminPagesTests
         Assert.DoesNotContain("checked", Input(html, "shedulesettings_dayweek", "2"));
         Assert.Contains("checked", Input(html, "shedulesettings_time", "10:30"));
         Assert.DoesNotContain("checked", Input(html, "shedulesettings_time", "10:00"));
+        var decimalDelimiters = Regex.Match(html, "<select[^>]*name=\"DecimalDelimiterId\"[^>]*>(.*?)</select>", RegexOptions.Singleline).Groups[1].Value;
+        Assert.Equal(Enum.GetValues<DecimalDelimiter>().Length, Regex.Matches(decimalDelimiters, "<option").Count);
     }
 
     [Fact]

@@ -1022,15 +1022,6 @@ namespace MelveVo.Plugin.Feed.ImportManager.Factories
 
                     model.CopyImportTemplate.Id = importTemplate.Id;
                     model.CopyImportTemplate.Name = string.Format(await _localizationService.GetResourceAsync("Admin.MelveVo.Plugin.Feed.ImportManager.Copy.Name.New"), importTemplate.Name);
-                    foreach (DecimalDelimiter value in Enum.GetValues(typeof(DecimalDelimiter)))
-                    {
-                        model.AvailableDecimalDelimiters.Add(new SelectListItem
-                        {
-                            Text = await _localizationService.GetLocalizedEnumAsync(value),
-                            Value = ((int)value).ToString(),
-                            Selected = (int)value == model.DecimalDelimiterId
-                        });
-                    }
                 }
             }
 
