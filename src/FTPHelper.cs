@@ -166,7 +166,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
                     }
 
 
-                    await ftpRequest.GetResponseAsync();
+                    (await ftpRequest.GetResponseAsync()).Close();
 
                     result = true;
                     reportMessages.Add("The FTP/FTPS connection works.");
@@ -254,8 +254,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
                     await zendatraLogger.LogMessageAsync($"FTPHelper.GetFiles (sftp)");
                 }
 
-                hostname = hostname.ToLower();
-                if (hostname.StartsWith("sftp://"))
+                if (hostname.StartsWith("sftp://", StringComparison.OrdinalIgnoreCase))
                     hostname = hostname.Substring(7);
 
                 //это папка из FTPSettings
@@ -404,9 +403,9 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
 
 
                     // for FTP
-                    var ftpResponse = (FtpWebResponse)await ftpRequest.GetResponseAsync();
-                    Stream responseStream = ftpResponse.GetResponseStream();
-                    StreamReader reader = new StreamReader(responseStream);//получаем список всех файлов в папке
+                    using var ftpResponse = (FtpWebResponse)await ftpRequest.GetResponseAsync();
+                    using Stream responseStream = ftpResponse.GetResponseStream();
+                    using StreamReader reader = new StreamReader(responseStream);//получаем список всех файлов в папке
 
                     //читаем файлы
                     var ftpfiles = new List<string>();

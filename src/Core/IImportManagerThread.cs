@@ -30,6 +30,13 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
         bool IsRunning(ImportTemplate importTemplate);
 
         /// <summary>
+        /// Gets a value indicating whether a run-task request carries the key that RunAsync posts with
+        /// </summary>
+        /// <param name="key">Key of the request</param>
+        /// <returns>True when it is the key</returns>
+        bool IsTaskKey(string key);
+
+        /// <summary>
         /// Asks the store to run an import template in the background
         /// </summary>
         /// <param name="importTemplate">Import template</param>

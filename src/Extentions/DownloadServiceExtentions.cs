@@ -59,10 +59,11 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
                         {
                             using (var response = await httpClient.GetAsync(downloadKey.Value))
                             {
+                                response.EnsureSuccessStatusCode();
                                 using var content = response.Content;
                                 fileBinary = await content.ReadAsByteArrayAsync();
                                 string ContentDisposition = response.Content.Headers.TryGetValues("Content-Disposition", out var contentDispositionValues) ? string.Join(";", contentDispositionValues) : string.Empty;
-                                fileName = string.IsNullOrEmpty(ContentDisposition) || !ContentDisposition.Contains("filename=") ? fileProvider.GetFileName(new Uri(downloadKey.Value).AbsoluteUri) : ContentDisposition.Substring(ContentDisposition.IndexOf("filename=")+9).Replace("\"", "");                               
+                                fileName = string.IsNullOrEmpty(ContentDisposition) || !ContentDisposition.Contains("filename=") ? fileProvider.GetFileName(new Uri(downloadKey.Value).AbsoluteUri) : ContentDisposition.Substring(ContentDisposition.IndexOf("filename=")+9).Split(';')[0].Trim().Replace("\"", "");                               
 
                             }
                         }

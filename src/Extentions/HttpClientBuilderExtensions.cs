@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using System.Net.Http;
+using System.Net.Security;
 
 
 namespace MelveVo.Plugin.Feed.ImportManager.Extentions
@@ -7,7 +8,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
     public static class HttpClientBuilderExtensions
     {
         /// <summary>
-        /// Disables SSL certificate verification for the <see cref="IHttpClientBuilder" />.
+        /// Accepts for the <see cref="IHttpClientBuilder" /> only the server certificates that pass the SSL checks.
         /// </summary>
         /// <param name="httpClientBuilder">The <see cref="IHttpClientBuilder" /> to configure.</param>
         public static void WithIgnoreSSL(this IHttpClientBuilder httpClientBuilder)
@@ -15,7 +16,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
             httpClientBuilder.ConfigurePrimaryHttpMessageHandler(provider =>
                     new HttpClientHandler
                     {
-                        ServerCertificateCustomValidationCallback = (sender, cert, chain, sslPolicyErrors) => true
+                        ServerCertificateCustomValidationCallback = (sender, cert, chain, sslPolicyErrors) => sslPolicyErrors == SslPolicyErrors.None
                     }
             );
         }

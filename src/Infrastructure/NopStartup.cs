@@ -1,5 +1,4 @@
 using MelveVo.Plugin.Feed.ImportManager.Core;
-using MelveVo.Plugin.Feed.ImportManager.Extentions;
 using MelveVo.Plugin.Feed.ImportManager.Factories;
 using MelveVo.Plugin.Feed.ImportManager.Services;
 using Microsoft.AspNetCore.Builder;
@@ -41,7 +40,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Infrastructure
             services.AddTransient<IImportCategoryService, ImportCategoryService>();
             services.AddScoped<ImportLocalizedEntityService>();
 
-            services.AddHttpClient<TaskHttpClient>().WithIgnoreSSL();
+            services.AddHttpClient<TaskHttpClient>();
         }
 
         /// <summary>

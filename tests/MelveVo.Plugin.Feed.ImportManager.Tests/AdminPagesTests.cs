@@ -1,10 +1,14 @@
 using System.Net;
 using System.Net.Http.Headers;
+using System.Security.Cryptography;
+using System.Security.Cryptography.X509Certificates;
 using System.Text.Json;
 using System.Text.RegularExpressions;
 using MelveVo.Plugin.Feed.ImportManager.Domain;
 using MelveVo.Plugin.Feed.ImportManager.Logger;
 using MelveVo.Plugin.Feed.ImportManager.Services;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
 using Nop.Core.Domain.Catalog;
 using Nop.Core.Domain.Customers;
 using Nop.Core.Domain.Security;
@@ -185,6 +189,10 @@ public class AdminPagesTests
             { new ByteArrayContent("sku;name\nRUN-1;Started on the page\n"u8.ToArray()), "importfile", "products.csv" }
         };
 
+        //a post without the thread's key runs nothing
+        var anonymous = await _fixture.Client.PostAsync("importmanagertask/runtask", Form(("id", template.Id.ToString()), ("fake", "false")));
+        Assert.Equal(HttpStatusCode.Unauthorized, anonymous.StatusCode);
+
         AssertRedirect(await _fixture.Client.PostAsync($"{URL}Edit/{template.Id}", form), "/Admin/ImportManager/List");
 
         //the site posts importmanagertask/runtask to itself, which imports in the background
@@ -193,6 +201,17 @@ public class AdminPagesTests
         Assert.Equal(ReportLevel.Success, Assert.Single(await _fixture.ReportsAsync(template)).ReportLevel);
         Assert.Equal(FileSource.UploadFile, (await Service.GetImportTemplateByIdAsync(template.Id)).FileSource);
         Assert.Contains(EngineContext.Current.Resolve<IRepository<Product>>().Table, product => product.Sku == "RUN-1" && product.Name == "Started on the page");
+
+        //the thread's client refuses a server whose certificate is not trusted
+        using var certificate = new CertificateRequest("CN=127.0.0.1", RSA.Create(2048), HashAlgorithmName.SHA256, RSASignaturePadding.Pkcs1)
+            .CreateSelfSigned(DateTimeOffset.UtcNow.AddDays(-1), DateTimeOffset.UtcNow.AddDays(1));
+        var builder = WebApplication.CreateSlimBuilder();
+        builder.WebHost.ConfigureKestrel(kestrel => kestrel.Listen(IPAddress.Loopback, 0, listen => listen.UseHttps(certificate)));
+        await using var untrusted = builder.Build();
+        untrusted.MapPost("/importmanagertask/runtask", () => "ok");
+        await untrusted.StartAsync();
+        await Assert.ThrowsAsync<HttpRequestException>(() => EngineContext.Current.Resolve<TaskHttpClient>()
+            .PostAsync($"{untrusted.Urls.First()}/importmanagertask/runtask", Form(("id", template.Id.ToString()))));
     }
 
     [Fact]

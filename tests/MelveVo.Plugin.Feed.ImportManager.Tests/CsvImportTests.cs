@@ -45,6 +45,20 @@ public class CsvImportTests
     }
 
     [Fact]
+    public async Task CsvWriterEnclosesLineBreaksSoTheRowReadsBack()
+    {
+        var stream = new MemoryStream();
+        await using (var writer = new CsvFileWriter(stream))
+            await writer.WriteRowAsync(new CsvRow { "CSV-W", "two\nlines", "end" });
+
+        var row = new CsvRow();
+        using var reader = new CsvFileReader(new MemoryStream(stream.ToArray()), ",", "\"");
+        Assert.True(await reader.ReadRowAsync(row));
+        Assert.Equal(new[] { "CSV-W", "two\nlines", "end" }, row);
+        Assert.False(await reader.ReadRowAsync(row));
+    }
+
+    [Fact]
     public async Task TemplateWithoutKeyMappingReportsErrorAndImportsNothing()
     {
         var template = await _fixture.CreateTemplateAsync(ProductCsvTemplate("no key"), ("sku", "Sku"), ("name", "Name"));

@@ -83,6 +83,8 @@ public class ImportEntityTests
         Success(await Import.CsvAsync(_fixture, EntityType.Product, ProductKey.Sku, "sku:Key name:Name price:Price category:Category maker:Manufacturer pic:Picture",
             $"PG-1;Kettle;20;PG Home >> Kitchen;PG Acme;{png}", "PG-2;Cup;3;;;"));
         Success(await Import.CsvAsync(_fixture, EntityType.TierPrice, ProductKey.Sku, "sku:Key qty:Quantity price:Price", "PG-1;5;18"));
+        var unknownRole = await Import.CsvAsync(_fixture, EntityType.TierPrice, ProductKey.Sku, "sku:Key qty:Quantity price:Price role:CustomerRole", "PG-1;10;15;No such role");
+        Assert.Contains("Can't find the customer role 'No such role'", unknownRole.FullMessage);
         Success(await Import.CsvAsync(_fixture, EntityType.ProductTag, ProductKey.Sku, "sku:Key tag:Name", "PG-1;steel"));
         Success(await Import.CsvAsync(_fixture, EntityType.RelatedProduct, ProductKey.Sku, "sku:Key rel:RelatedProductKey", "PG-1;PG-2"));
 
@@ -139,6 +141,18 @@ public class ImportEntityTests
         var attribute = Assert.Single(Import.All<SpecificationAttribute>(), a => a.Name == "SA Material");
         Assert.Equal(new[] { "Steel", "Wood" }, Import.All<SpecificationAttributeOption>()
             .Where(o => o.SpecificationAttributeId == attribute.Id).OrderBy(o => o.DisplayOrder).Select(o => o.Name));
+
+        //a combination row with an unknown attribute saves no combination; a text specification of an attribute without options is skipped
+        var color = Import.All<ProductAttribute>().Single(a => a.Name == "PA Color");
+        Success(await Import.CsvAsync(_fixture, EntityType.Product, ProductKey.Sku, "sku:Key name:Name", "PS-1;Easel"));
+        Success(await Import.CsvAsync(_fixture, EntityType.ProductAttributeCombination, ProductKey.Sku,
+            $"sku:Key color:ProductAttribute{color.Id} size:ProductAttribute{int.MaxValue}", "PS-1;Red;", "PS-1;Blue;Large"));
+        var note = new SpecificationAttribute { Name = "PS Note" };
+        await EngineContext.Current.Resolve<ISpecificationAttributeService>().InsertSpecificationAttributeAsync(note);
+        Success(await Import.CsvAsync(_fixture, EntityType.ProductSpecification, ProductKey.Sku, "sku:Key sa:SpecificationAttribute type:AttributeTypeId", "PS-1;PS Note;CustomText"));
+        var easel = Import.All<Product>().Single(p => p.Sku == "PS-1");
+        Assert.Single(Import.All<ProductAttributeCombination>(), c => c.ProductId == easel.Id);
+        Assert.DoesNotContain(Import.All<ProductSpecificationAttribute>(), psa => psa.ProductId == easel.Id);
     }
 
     [Fact]

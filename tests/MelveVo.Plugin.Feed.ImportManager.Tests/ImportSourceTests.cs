@@ -2,6 +2,7 @@ using System.IO.Compression;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using ClosedXML.Excel;
 using MelveVo.Plugin.Feed.ImportManager.Core;
 using MelveVo.Plugin.Feed.ImportManager.Domain;
@@ -112,6 +113,13 @@ public class ImportSourceTests : IClassFixture<FtpServers>
         _fixture.Upload(xml, "<catalog><items><item><code>FT-XML1</code><title>Bowl</title></item><item><code>FT-XML2</code><title>Jug</title></item></items></catalog>");
         Success(await Import.RunAsync(_fixture, xml));
         Assert.Equal(new[] { "Bowl", "Jug" }, new[] { Product("FT-XML1").Name, Product("FT-XML2").Name });
+
+        //a nested path that one item lacks skips its value only
+        var nested = await _fixture.CreateTemplateAsync(Import.Template(EntityType.Product, ProductKey.Sku, fileType: ImportFileType.XML),
+            ("/catalog/item/code", "Key"), ("/catalog/item/title", "Name"), ("/catalog/item/prices/old", "OldPrice"));
+        _fixture.Upload(nested, "<catalog><item><code>FT-XML3</code><title>Tray</title></item><item><code>FT-XML4</code><title>Mug</title><prices><old>2.5</old></prices></item></catalog>");
+        Success(await Import.RunAsync(_fixture, nested));
+        Assert.Equal((0m, 2.5m), (Product("FT-XML3").OldPrice, Product("FT-XML4").OldPrice));
     }
 
     [Fact]
@@ -143,6 +151,7 @@ public class ImportSourceTests : IClassFixture<FtpServers>
         Assert.Contains("Trial run. Files: 1, rows read: 2, rows with empty key: 1", report.FullMessage);
         Assert.Contains("TR-1, TR-2", report.FullMessage);
         Assert.Null(Product("TR-1"));
+        Assert.True(File.Exists(Path.Combine(_fixture.WebRoot, "Plugins", "MelveVo.ImportManager", "Import", UploadZipFileHelper.CreateImportFileName(template))));
     }
 
     [Fact]
@@ -165,42 +174,85 @@ public class ImportSourceTests : IClassFixture<FtpServers>
         var html = await _fixture.Client.GetStringAsync($"Admin/ImportManager/Edit/{template.Id}");
         Assert.All(backups, file => Assert.Contains(Path.Combine(folder, "backup", $"backup_{template.Id}_"), file));
         Assert.All(backups, file => Assert.Contains(file, html));
+
+        //a folder under the site's root is linked by its URL
+        template.BackupFolder = "backup-links/";
+        await EngineContext.Current.Resolve<IImportManagerService>().UpdateImportTemplateAsync(template);
+        Success(await Import.RunAsync(_fixture, template));
+        html = await _fixture.Client.GetStringAsync($"Admin/ImportManager/Edit/{template.Id}");
+        Assert.Matches($"href=\"{Regex.Escape(_fixture.BaseUrl)}backup-links/backup_{template.Id}_\\d+_goods-1\\.csv\"", html);
     }
 
-    [Fact]
-    public async Task UrlFileImports()
+    /// <summary>Serves requests on a loopback port, one at a time, until disposed; returns the server's address</summary>
+    private static (HttpListener, string) Serve(Func<HttpListenerContext, Task> respond)
     {
         var listener = new TcpListener(IPAddress.Loopback, 0);
         listener.Start();
         var port = ((IPEndPoint)listener.LocalEndpoint).Port;
         listener.Stop();
-        using var server = new HttpListener();
+        var server = new HttpListener();
         server.Prefixes.Add($"http://127.0.0.1:{port}/");
         server.Start();
-        var serve = Task.Run(async () =>
+        _ = Task.Run(async () =>
         {
-            var context = await server.GetContextAsync();
-            await context.Response.OutputStream.WriteAsync(Csv("URL-1;Clock;9"));
-            context.Response.Close();
+            while (server.IsListening)
+            {
+                var context = await server.GetContextAsync();
+                await respond(context);
+                context.Response.Close();
+            }
         });
+
+        return (server, $"http://127.0.0.1:{port}/");
+    }
+
+    [Fact]
+    public async Task UrlFileImports()
+    {
+        var (server, url) = Serve(async context => await context.Response.OutputStream.WriteAsync(Csv("URL-1;Clock;9")));
+        using var _ = server;
         var template = Import.Template(EntityType.Product, ProductKey.Sku, FileSource.URL);
-        template.FileUrl = $"http://127.0.0.1:{port}/feed.csv?token=1";
+        template.FileUrl = $"{url}feed.csv?token=1";
         await CreateAsync(template);
 
         Success(await Import.RunAsync(_fixture, template));
 
-        await serve;
         Assert.Equal(9m, Product("URL-1").Price);
+    }
+
+    [Fact]
+    public async Task ProductDownloadsComeFromTheirUrls()
+    {
+        var (server, url) = Serve(async context =>
+        {
+            if (context.Request.Url.AbsolutePath == "/manual")
+            {
+                context.Response.AddHeader("Content-Disposition", "attachment; filename=\"manual.pdf\"; size=3");
+                await context.Response.OutputStream.WriteAsync("pdf"u8.ToArray());
+            }
+            else
+                context.Response.StatusCode = 404;
+        });
+        using var _ = server;
+
+        var report = await Import.CsvAsync(_fixture, EntityType.Product, ProductKey.Sku, "sku:Key name:Name dl:Download",
+            $"DL-1;Manual;{url}manual", $"DL-2;Missing;{url}missing");
+
+        var download = Import.All<Nop.Core.Domain.Media.Download>().Single(d => d.Id == Product("DL-1").DownloadId);
+        Assert.Equal(("manual", ".pdf", "application/pdf"), (download.Filename, download.Extension, download.ContentType));
+        Assert.Equal(0, Product("DL-2").DownloadId);
+        Assert.Equal(ReportLevel.Error, report.ReportLevel);
+        Assert.Contains("404", report.FullMessage);
     }
 
     [Fact]
     public async Task FtpFtpsAndSftpFilesImportAndTheEditPageChecksTheConnection()
     {
         var parser = EngineContext.Current.Resolve<IImportManagerAttributeParser>();
-        async Task<ImportTemplate> ftpTemplateAsync(string protocol, int port, string mask)
+        async Task<ImportTemplate> ftpTemplateAsync(string protocol, int port, string mask, string host = "127.0.0.1")
         {
             var template = Import.Template(EntityType.Product, ProductKey.Sku, FileSource.FTP);
-            template.FTPSettingsXML = parser.AddFTPSettings(null, protocol, "127.0.0.1", port.ToString(), FtpServers.User, FtpServers.Password, true);
+            template.FTPSettingsXML = parser.AddFTPSettings(null, protocol, host, port.ToString(), FtpServers.User, FtpServers.Password, true);
             template.FileMaskFTP = mask;
             return await CreateAsync(template);
         }
@@ -209,12 +261,14 @@ public class ImportSourceTests : IClassFixture<FtpServers>
         _servers.Put("in/skip.csv", Csv("FTP-3;Skip;3"));
         _servers.Put("secure.csv", Csv("FTPS-1;Knife;4"));
         _servers.Put("sftp/s-1.csv", Csv("SFTP-1;Spoon;5"));
+        _servers.Put("SftpIn/s-2.csv", Csv("SFTP-2;Ladle;6"));
 
         var ftp = await ftpTemplateAsync("FTP", FtpServers.FtpPort, "in/ftp-*.*");
         Success(await Import.RunAsync(_fixture, ftp));
         Success(await Import.RunAsync(_fixture, await ftpTemplateAsync("FTPS", FtpServers.FtpPort, "secure.csv")));
         Success(await Import.RunAsync(_fixture, await ftpTemplateAsync("SFTP", FtpServers.SftpPort, $"{_servers.Home}/sftp/s-*.csv")));
-        Assert.All(new[] { "FTP-1", "FTP-2", "FTPS-1", "SFTP-1" }, sku => Assert.NotNull(Product(sku)));
+        Success(await Import.RunAsync(_fixture, await ftpTemplateAsync("SFTP", FtpServers.SftpPort, "s-*.csv", $"127.0.0.1{_servers.Home}/SftpIn")));
+        Assert.All(new[] { "FTP-1", "FTP-2", "FTPS-1", "SFTP-1", "SFTP-2" }, sku => Assert.NotNull(Product(sku)));
         Assert.Null(Product("FTP-3"));
 
         //the Edit page's check button, then a host that doesn't answer

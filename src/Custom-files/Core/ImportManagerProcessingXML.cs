@@ -126,6 +126,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core;
                 foreach (var xmlelement in doc.Elements(productKey))
                 {
                     rowNumber++;
+                    if (xmlelement.Element(idKey) == null)
+                        continue;
                     var rowItem = new RowItem()
                     {
                         Key = xmlelement.Element(idKey).Value
@@ -147,10 +149,10 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core;
                             elements = parts.Split(new char[] { '/' }, StringSplitOptions.RemoveEmptyEntries);
                             foreach (var e in elements)
                             {
-                                xelement = xelement.Element(e);
+                                xelement = xelement?.Element(e);
                             }
                         }
-                        if (!xelement.Elements(node_path).Any())
+                        if (xelement == null || !xelement.Elements(node_path).Any())
                         {
                             if(showDebugInfo)
                                 await LogMessageAsync($"Error. XML doesn't have element '{node_path}' for Id='{rowItem.Key}', importTemplate.Id={importTemplate.Id}, file={file}");

@@ -637,6 +637,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Controllers
                     {
                         await ShowDebugMessage($"Error. StartImport Id={Id}, fake={fake}, message={exc.Message}");
                         ErrorNotification("Error. " + exc.Message, true);
+                        return RedirectToAction("List");
                     }
                 }
 

@@ -7,7 +7,8 @@ using Nop.Web.Framework.Controllers;
 namespace MelveVo.Plugin.Feed.ImportManager.Controllers
 {
     /// <summary>
-    /// Runs an import template; the site calls it itself (ImportManagerThread.RunAsync), so it is anonymous and takes no antiforgery token
+    /// Runs an import template; the site calls it itself (ImportManagerThread.RunAsync), so it is anonymous and takes no antiforgery token;
+    /// it runs only for the key that the thread posts with
     /// </summary>
     [IgnoreAntiforgeryToken]
     public class ImportManagerTaskController : BaseController
@@ -40,9 +41,13 @@ namespace MelveVo.Plugin.Feed.ImportManager.Controllers
         /// </summary>
         /// <param name="id">Template identifier</param>
         /// <param name="fake">Whether it is a trial run</param>
+        /// <param name="key">The key that ImportManagerThread.RunAsync posts with</param>
         [HttpPost]
-        public async Task<IActionResult> RunTask(int id, bool fake)
+        public async Task<IActionResult> RunTask(int id, bool fake, string key)
         {
+            if (!_importManagerThread.IsTaskKey(key))
+                return Unauthorized();
+
             var importTemplate = await _importManagerService.GetImportTemplateByIdAsync(id);
             if (importTemplate == null || _importManagerThread.IsRunning(importTemplate))
                 return Ok();

@@ -6,6 +6,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
     using System.Diagnostics;
     using System.Linq;
     using System.Net.Http;
+    using System.Security.Cryptography;
     using System.Text;
     using System.Threading.Tasks;
     using MelveVo.Plugin.Feed.ImportManager.Domain;
@@ -27,6 +28,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
         private bool m_showDebugInfo;
         private readonly ZENDATRALogger m_Logger;
         private ConcurrentDictionary<int, ImportTemplateTask> m_Tasks;
+        private readonly string m_TaskKey = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
 
         /// <summary>
         /// Ctor
@@ -241,32 +243,37 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
                 this.m_Tasks.AddOrUpdate(importTemplate.Id, t, (key, oldValue) => t);
 
-                IImportManagerProcessing importManagerProcessing = null;
-
-                switch (importTemplate.ImportFileType)
+                try
                 {
-                    case ImportFileType.CSV:
-                    case ImportFileType.TXT:
-                        importManagerProcessing = EngineContext.Current.Resolve<IImportManagerProcessingCSV>();
-                        break;
+                    IImportManagerProcessing importManagerProcessing = null;
 
-                    case ImportFileType.XLSX:
-                        importManagerProcessing = EngineContext.Current.Resolve<IImportManagerProcessingXLSX>();
-                        break;
+                    switch (importTemplate.ImportFileType)
+                    {
+                        case ImportFileType.CSV:
+                        case ImportFileType.TXT:
+                            importManagerProcessing = EngineContext.Current.Resolve<IImportManagerProcessingCSV>();
+                            break;
 
-                    case ImportFileType.XML:
-                        importManagerProcessing = EngineContext.Current.Resolve<IImportManagerProcessingXML>();
-                        break;
+                        case ImportFileType.XLSX:
+                            importManagerProcessing = EngineContext.Current.Resolve<IImportManagerProcessingXLSX>();
+                            break;
+
+                        case ImportFileType.XML:
+                            importManagerProcessing = EngineContext.Current.Resolve<IImportManagerProcessingXML>();
+                            break;
+                    }
+
+                    if (importManagerProcessing != null)
+                    {
+                        await importManagerProcessing.ExecuteImportAsync(importTemplate, fake);
+                    }
                 }
-
-                if (importManagerProcessing != null)
+                finally
                 {
-                    await importManagerProcessing.ExecuteImportAsync(importTemplate, fake);
-                }
-
-                if (this.m_Tasks.ContainsKey(importTemplate.Id))
-                {
-                    this.m_Tasks.Remove(importTemplate.Id, out var removedTask);
+                    if (this.m_Tasks.ContainsKey(importTemplate.Id))
+                    {
+                        this.m_Tasks.Remove(importTemplate.Id, out var removedTask);
+                    }
                 }
             }
         }
@@ -292,6 +299,16 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
             }
 
             return false;
+        }
+
+        /// <summary>
+        /// Is the key the one RunAsync posts with
+        /// </summary>
+        /// <param name="key">Key of the run-task request</param>
+        /// <returns>result is true or false</returns>
+        public virtual bool IsTaskKey(string key)
+        {
+            return key != null && CryptographicOperations.FixedTimeEquals(Encoding.UTF8.GetBytes(key), Encoding.UTF8.GetBytes(this.m_TaskKey));
         }
 
         /// <summary>
@@ -330,6 +347,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
             {
                 new KeyValuePair<string, string>("id", importTemplate.Id.ToString()),
                 new KeyValuePair<string, string>("fake", fake.ToString()),
+                new KeyValuePair<string, string>("key", this.m_TaskKey),
             });
 
             try

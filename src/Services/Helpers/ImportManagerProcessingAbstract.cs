@@ -508,7 +508,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Services.Helpers
             }
             finally
             {
-                if (importTemplate.FileSource == FileSource.UploadFile || importTemplate.FileSource == FileSource.UploadZipFile)
+                if (!fake && (importTemplate.FileSource == FileSource.UploadFile || importTemplate.FileSource == FileSource.UploadZipFile))
                     UploadZipFileHelper.DeleteFile(importTemplate);
             }
 

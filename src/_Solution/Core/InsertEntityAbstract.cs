@@ -470,7 +470,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
         private async Task<string> GetFileChecksumAsync(string fileName)
         {
 
-            using (var fs = new FileStream(fileName, FileMode.Open))
+            using (var fs = new FileStream(fileName, FileMode.Open, FileAccess.Read))
             {
                 using (var bs = new BufferedStream(fs))
                 {
@@ -948,24 +948,25 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                 } else if (existingPictureId > 0)
                 {
                     // Update alt and title attributes
-                    var titleAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("AltAttribute"));
-                    var altAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("TitleAttribute"));
+                    var prefix = importTemplate.EntityType == EntityType.ProductPicture ? "" : "Picture";
+                    var altAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals($"{prefix}AltAttribute"));
+                    var titleAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals($"{prefix}TitleAttribute"));
                     if(titleAttribute != null || altAttribute != null)
                     {
                         var p = await _pictureService.GetPictureByIdAsync(existingPictureId);
                         if (p != null)
                         {
                             var changed = false;
+                            var altValue = altAttribute?.Value;
                             var titleValue = titleAttribute?.Value;
-                            var atValue = altAttribute?.Value;
-                            if (titleValue != null && !titleValue.Equals(p.AltAttribute))
+                            if (altValue != null && !altValue.Equals(p.AltAttribute))
                             {
-                                p.AltAttribute = titleValue;
+                                p.AltAttribute = altValue;
                                 changed = true;
                             }
-                            if (atValue != null && !atValue.Equals(p.TitleAttribute))
+                            if (titleValue != null && !titleValue.Equals(p.TitleAttribute))
                             {
-                                p.TitleAttribute = atValue;
+                                p.TitleAttribute = titleValue;
                                 changed = true;
                             }
                             if (changed)

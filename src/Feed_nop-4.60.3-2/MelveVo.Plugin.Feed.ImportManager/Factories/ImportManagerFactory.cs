@@ -1006,9 +1006,9 @@ namespace MelveVo.Plugin.Feed.ImportManager.Factories
                                 for (int j = 0; j < files.Length; j++)
                                 {
                                     var file = files[j];
-                                    if (!System.IO.Path.IsPathRooted(directoryPath))
+                                    if (!System.IO.Path.IsPathRooted(importTemplate.BackupFolder))
                                     {
-                                        file = $"{url}{importTemplate.BackupFolder}{fileProvider.GetFileNameWithoutExtension(file)}.{fileProvider.GetFileExtension(file)}";
+                                        file = $"{url}{importTemplate.BackupFolder}{fileProvider.GetFileName(file)}";
                                     }
 
                                     model.BackupFiles.Add(file);

@@ -1143,6 +1143,11 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                     }
                                     sao = saos.FirstOrDefault();
                                 }
+                                if (sao == null)
+                                {
+                                    debug.AppendLine($"    error - specification attribute '{saname}' has no option");
+                                    break;
+                                }
 
                                 if (importTemplate.RemoveProductSpecifications)
                                 {
@@ -1594,6 +1599,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                 if (!int.TryParse(ri.DestinationId.Substring("ProductAttribute".Length), out paId))
                                 {
                                     debug.AppendLine($"    error can't try to convert product attribute Id={paId}");
+                                    attributesXml = string.Empty;
                                     break;
                                 }
                                 var pas = await GetProductAttributesAsync();
@@ -1601,6 +1607,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                 if (attribute == null)
                                 {
                                     debug.AppendLine($"    error can't find product attribute Id={paId}");
+                                    attributesXml = string.Empty;
                                     break;
                                 }
 
@@ -1662,7 +1669,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                 combination2.ProductId = product.Id;
 
                                 var pictures = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("Picture"))?.Value;
-                                var (picture, _, existingPictureId) = await ImportProductPictureAsync(importTemplate, row, product.Name, product, debug, pictures);
+                                var (picture, errorMessage2, existingPictureId) = await ImportProductPictureAsync(importTemplate, row, product.Name, product, debug, pictures);
+                                errorMessage += errorMessage2;
                                 if (!string.IsNullOrWhiteSpace(errorMessage))
                                 {
                                     debug.AppendLine($"    error (ImportPicture) '{errorMessage}'");
@@ -1783,6 +1791,14 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                     }
                                     else
                                         tierPrice.CustomerRoleId = (await _customerService.GetCustomerRoleBySystemNameAsync(customerRole))?.Id;
+
+                                    if (tierPrice.CustomerRoleId == null)
+                                    {
+                                        errorMessage = $" - <span style=\"color: red;\">Error</span> Can't find the customer role '{customerRole}'.";
+                                        importEntity = false;
+                                        debug.AppendLine($"    error can't find the customer role '{customerRole}'");
+                                        break;
+                                    }
                                 }
 
                                 tierPrice.ProductId = product.Id;
@@ -1961,10 +1977,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                             await RemoveRelatedProductsAsync(product, debug);
                                             updateDownload = false;
                                         }
-                                        else
-                                        {
-                                            relatedProduct = (await _productService.GetRelatedProductsByProductId1Async(product.Id, true)).FirstOrDefault(p => p.ProductId2 == linkedProduct.Id);
-                                        }
+                                        relatedProduct = (await _productService.GetRelatedProductsByProductId1Async(product.Id, true)).FirstOrDefault(p => p.ProductId2 == linkedProduct.Id);
                                         if (relatedProduct == null)
                                         {
                                             relatedProduct = new RelatedProduct
@@ -2026,10 +2039,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                             await RemoveCrossSellProductsAsync(product, debug);
                                             updateDownload = false;
                                         }
-                                        else
-                                        {
-                                            crossSellProduct = (await _productService.GetCrossSellProductsByProductId1Async(product.Id, true)).FirstOrDefault(p => p.ProductId2 == linkedProduct.Id);
-                                        }
+                                        crossSellProduct = (await _productService.GetCrossSellProductsByProductId1Async(product.Id, true)).FirstOrDefault(p => p.ProductId2 == linkedProduct.Id);
                                         if (crossSellProduct == null)
                                         {
                                             crossSellProduct = new CrossSellProduct

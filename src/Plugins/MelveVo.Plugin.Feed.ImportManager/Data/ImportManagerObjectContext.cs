@@ -85,8 +85,9 @@ namespace MelveVo.Plugin.Feed.ImportManager.Data
 
         public void Uninstall()
         {
-            var sql = $"DROP TABLE [{ImportManagerDefaults.ImportColumnTable}]; DROP TABLE [{ImportManagerDefaults.ImportTemplateTable}]; DROP TABLE [{ImportManagerDefaults.ImportReportTable}];";
-            Database.ExecuteSqlCommand(new RawSqlString(sql));
+            this.DropPluginTable(ImportManagerDefaults.ImportColumnTable);
+            this.DropPluginTable(ImportManagerDefaults.ImportTemplateTable);
+            this.DropPluginTable(ImportManagerDefaults.ImportReportTable);
 
             this.ExecuteUninstallSqlScript();
         }

@@ -52,7 +52,7 @@ public class ImportDiscountService : InsertEntityAbstract, IImportDiscountServic
                 var idKey = 0;
                 if (!int.TryParse(productKey, out idKey))
                 {
-                    errorMessage = string.Format("MelveVo.Plugin.Feed.ImportManager.ImportDiscount.Error.KeyErrorFormat", productKey);
+                    errorMessage = $"Discount ID was wrong value '{productKey}'";
                     return (null, errorMessage);
                 }
 
