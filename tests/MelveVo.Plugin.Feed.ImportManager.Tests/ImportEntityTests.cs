@@ -9,6 +9,7 @@ using Nop.Core.Domain.Media;
 using Nop.Core.Domain.Security;
 using Nop.Core.Domain.Seo;
 using Nop.Core.Domain.Stores;
+using Nop.Core.Domain.Vendors;
 using Nop.Core.Infrastructure;
 using Nop.Data;
 using Nop.Services.Catalog;
@@ -85,7 +86,15 @@ public class ImportEntityTests
         Success(await Import.CsvAsync(_fixture, EntityType.TierPrice, ProductKey.Sku, "sku:Key qty:Quantity price:Price", "PG-1;5;18"));
         var unknownRole = await Import.CsvAsync(_fixture, EntityType.TierPrice, ProductKey.Sku, "sku:Key qty:Quantity price:Price role:CustomerRole", "PG-1;10;15;No such role");
         Assert.Contains("Can't find the customer role 'No such role'", unknownRole.FullMessage);
-        Success(await Import.CsvAsync(_fixture, EntityType.ProductTag, ProductKey.Sku, "sku:Key tag:Name", "PG-1;steel"));
+        Success(await Import.CsvAsync(_fixture, EntityType.ProductTag, ProductKey.Sku, "sku:Key tag:Name", "PG-2;steel wool"));
+        Success(await Import.CsvAsync(_fixture, EntityType.ProductTag, ProductKey.Sku, "sku:Key tag:Name", "PG-1;steel", "PG-2;steel"));
+        var retag = Import.Template(EntityType.ProductTag, ProductKey.Sku);
+        retag.RemoveOldValues = true;
+        await _fixture.CreateTemplateAsync(retag, ("sku", "Key"), ("tag", "Name"));
+        _fixture.Upload(retag, "sku;tag\nPG-2;oak");
+        Success(await Import.RunAsync(_fixture, retag));
+        await EngineContext.Current.Resolve<IRepository<Vendor>>().InsertAsync(new Vendor { Name = "PG Ltd Europe", Active = true });
+        Success(await Import.CsvAsync(_fixture, EntityType.Product, ProductKey.Sku, "sku:Key vendor:Vendor", "PG-2;PG Ltd"));
         Success(await Import.CsvAsync(_fixture, EntityType.RelatedProduct, ProductKey.Sku, "sku:Key rel:RelatedProductKey", "PG-1;PG-2"));
 
         var kettle = Import.All<Product>().Single(p => p.Sku == "PG-1");
@@ -99,6 +108,9 @@ public class ImportEntityTests
         Assert.Equal((5, 18m), (tierPrice.Quantity, tierPrice.Price));
         var tag = Assert.Single(Import.All<ProductProductTagMapping>(), m => m.ProductId == kettle.Id);
         Assert.Equal("steel", Import.All<ProductTag>().Single(t => t.Id == tag.ProductTagId).Name);
+        tag = Assert.Single(Import.All<ProductProductTagMapping>(), m => m.ProductId == cup.Id);
+        Assert.Equal("oak", Import.All<ProductTag>().Single(t => t.Id == tag.ProductTagId).Name);
+        Assert.Equal(0, cup.VendorId);
         Assert.Contains(Import.All<RelatedProduct>(), r => r.ProductId1 == kettle.Id && r.ProductId2 == cup.Id);
     }
 
@@ -115,6 +127,14 @@ public class ImportEntityTests
         var pan = Assert.Single(Import.All<Product>(), p => p.Sku == "TW-1");
         Assert.Equal(12m, pan.Price);
         Assert.Single(Import.All<ProductPicture>(), pp => pp.ProductId == pan.Id);
+
+        //removing the old pictures keeps the ones the row lists again
+        var replace = Import.Template(EntityType.Product, ProductKey.Sku);
+        replace.RemovePictures = true;
+        await _fixture.CreateTemplateAsync(replace, ("sku", "Key"), ("pic", "Picture"), ("pic2", "Picture"));
+        _fixture.Upload(replace, $"sku;pic;pic2\nTW-1;{png};{Import.File("twice-2.png", [.. Import.Png, 0])}");
+        Success(await Import.RunAsync(_fixture, replace));
+        Assert.Equal(2, Import.All<ProductPicture>().Count(pp => pp.ProductId == pan.Id));
     }
 
     [Fact]

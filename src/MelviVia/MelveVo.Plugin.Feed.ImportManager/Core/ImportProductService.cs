@@ -48,6 +48,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
         private IList<int> deletedProductAttributeCombinations = new List<int>();
         private IDictionary<int, List<int>> deletedProductAttributeValues = new Dictionary<int, List<int>>();
         private IList<int> deletedPictures = new List<int>();
+        private IList<int> keptPictures = new List<int>();
         private IList<int> deletedCategories = new List<int>();
         private IList<int> deletedManufacturers = new List<int>();
         private IList<int> existingProductsIds = new List<int>();
@@ -224,8 +225,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
         {
             if (!existingProductsIds.Any(p => p == product.Id))
             {
-                IList<ProductTag> productTags = await _productTagService.GetAllProductTagsByProductIdAsync(product.Id);
-                await _productTagService.DeleteProductTagsAsync(productTags);
+                var productTagMappingRepository = EngineContext.Current.Resolve<Nop.Data.IRepository<ProductProductTagMapping>>();
+                await productTagMappingRepository.DeleteAsync(productTagMappingRepository.Table.Where(m => m.ProductId == product.Id).ToList());
                 await _productService.UpdateProductAsync(product);
                 existingProductsIds.Add(product.Id);
             }
@@ -239,6 +240,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                 var productPictures = await _productService.GetProductPicturesByProductIdAsync(product.Id);
                 foreach (var pp in productPictures)
                 {
+                    if (keptPictures.Contains(pp.PictureId))
+                        continue;
                     var pictureId = pp.PictureId;
                     await _productService.DeleteProductPictureAsync(pp);
                     var picture = await _pictureService.GetPictureByIdAsync(pictureId);
@@ -256,6 +259,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                return (null, "", 0);
 
             var (picture, errorMessage, existingPictureId) = await ImportPictureAsync(importTemplate, row, itemName, product.Id, 0, pictures);
+            if (existingPictureId > 0)
+                keptPictures.Add(existingPictureId);
             if (picture != null)
             {
                 if ((importTemplate.EntityType == EntityType.Product || importTemplate.EntityType == EntityType.ProductPicture) && importTemplate.RemovePictures)
@@ -440,6 +445,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
             deletedProductAttributeCombinations = new List<int>();
             deletedProductAttributeValues = new Dictionary<int, List<int>>();
             deletedPictures = new List<int>();
+            keptPictures = new List<int>();
             deletedCategories = new List<int>();
             deletedManufacturers = new List<int>();
             existingProductsIds = new List<int>();
@@ -588,7 +594,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                     }
                                     else
                                     {
-                                        var vendor = (await _vendorService.GetAllVendorsAsync(newValue)).FirstOrDefault();
+                                        var vendor = (await _vendorService.GetAllVendorsAsync(newValue)).FirstOrDefault(v => v.Name.Equals(newValue, StringComparison.InvariantCultureIgnoreCase));
                                         if (vendor != null)
                                         {
                                             product.VendorId = vendor.Id;
@@ -1727,7 +1733,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                             else
                             {
                                 var productTags = await _productTagService.GetAllProductTagsAsync(name);
-                                var productTag = productTags.FirstOrDefault();
+                                var productTag = productTags.FirstOrDefault(t => t.Name.Equals(name, StringComparison.InvariantCultureIgnoreCase));
                                 if (productTag == null)
                                 {
                                     productTag = new ProductTag { Name = name };
