@@ -134,14 +134,14 @@ public class AdminPagesTests
     [Fact]
     public async Task CopyFeedCopiesTemplateWithColumnMappings()
     {
-        var template = await _fixture.CreateTemplateAsync(new ImportTemplate { Name = "original", EntityType = EntityType.Manufacturer, ColumnDelimiter = ";" },
+        var template = await _fixture.CreateTemplateAsync(new ImportTemplate { Name = "original", EntityType = EntityType.Manufacturer, ColumnDelimiter = ";", DateTimeFormat = "dd.MM.yyyy" },
             ("id", "Key"), ("title", "Name"));
 
         var response = await _fixture.Client.PostAsync(URL + "CopyFeed", Form(("CopyImportTemplate.Id", template.Id.ToString()), ("CopyImportTemplate.Name", "the copy")));
 
         var copy = (await Service.GetAllImportTemplatesAsync()).Single(t => t.Name == "the copy");
         AssertRedirect(response, $"/Admin/ImportManager/Edit/{copy.Id}");
-        Assert.Equal((EntityType.Manufacturer, ";"), (copy.EntityType, copy.ColumnDelimiter));
+        Assert.Equal((EntityType.Manufacturer, ";", "dd.MM.yyyy"), (copy.EntityType, copy.ColumnDelimiter, copy.DateTimeFormat));
         Assert.Equal(new[] { ("id", "Key"), ("title", "Name") },
             (await Service.GetImportColumnsByImportTemplateIdAsync(copy.Id)).Select(column => (column.ColumnSource, column.ColumnDestinationId)));
     }

@@ -128,6 +128,10 @@ public class ImportEntityTests
         Assert.Equal(12m, pan.Price);
         Assert.Single(Import.All<ProductPicture>(), pp => pp.ProductId == pan.Id);
 
+        //a new product whose rows repeat one picture in the same run
+        Success(await Import.CsvAsync(_fixture, EntityType.Product, ProductKey.Sku, columns, $"TW-2;Lid;3;{png}", $"TW-2;Lid;3;{png}"));
+        Assert.Single(Import.All<ProductPicture>(), pp => pp.ProductId == Import.All<Product>().Single(p => p.Sku == "TW-2").Id);
+
         //removing the old pictures keeps the ones the row lists again
         var replace = Import.Template(EntityType.Product, ProductKey.Sku);
         replace.RemovePictures = true;

@@ -114,12 +114,13 @@ public class ImportSourceTests : IClassFixture<FtpServers>
         Success(await Import.RunAsync(_fixture, xml));
         Assert.Equal(new[] { "Bowl", "Jug" }, new[] { Product("FT-XML1").Name, Product("FT-XML2").Name });
 
-        //a nested path that one item lacks skips its value only
+        //a nested path that one item lacks skips its value only; an item without a key is skipped
         var nested = await _fixture.CreateTemplateAsync(Import.Template(EntityType.Product, ProductKey.Sku, fileType: ImportFileType.XML),
             ("/catalog/item/code", "Key"), ("/catalog/item/title", "Name"), ("/catalog/item/prices/old", "OldPrice"));
-        _fixture.Upload(nested, "<catalog><item><code>FT-XML3</code><title>Tray</title></item><item><code>FT-XML4</code><title>Mug</title><prices><old>2.5</old></prices></item></catalog>");
+        _fixture.Upload(nested, "<catalog><item><code>FT-XML3</code><title>Tray</title></item><item><code>FT-XML4</code><title>Mug</title><prices><old>2.5</old></prices></item><item><code/><title>Keyless</title></item></catalog>");
         Success(await Import.RunAsync(_fixture, nested));
         Assert.Equal((0m, 2.5m), (Product("FT-XML3").OldPrice, Product("FT-XML4").OldPrice));
+        Assert.DoesNotContain(Import.All<Product>(), p => p.Name == "Keyless");
     }
 
     [Fact]

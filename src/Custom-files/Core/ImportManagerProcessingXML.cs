@@ -126,7 +126,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core;
                 foreach (var xmlelement in doc.Elements(productKey))
                 {
                     rowNumber++;
-                    if (xmlelement.Element(idKey) == null)
+                    if (string.IsNullOrWhiteSpace(xmlelement.Element(idKey)?.Value))
                         continue;
                     var rowItem = new RowItem()
                     {

@@ -501,6 +501,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Controllers
                     ColumnDelimiter = originalFeed.ColumnDelimiter,
                     FieldEnclosure = originalFeed.FieldEnclosure,
                     DecimalDelimiterId = originalFeed.DecimalDelimiterId,
+                    DateTimeFormat = originalFeed.DateTimeFormat,
                     EnableBackUp = originalFeed.EnableBackUp,
                     BackupFolder = originalFeed.BackupFolder,
                     FileSourceId = originalFeed.FileSourceId,

@@ -934,7 +934,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                             await _pictureService.GetPictureSeNameAsync(seoname),
                             altAttribute?.Value, titleAttribute?.Value, true);
 
-                        if (picture != null && picture.Id != 0)
+                        if (picture != null && picture.Id != 0 && !string.IsNullOrEmpty(picturehash))
                         {
                             allPictureHashs.Add(picture.Id, picturehash);
                         }
