@@ -126,11 +126,12 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core;
                 foreach (var xmlelement in doc.Elements(productKey))
                 {
                     rowNumber++;
-                    if (string.IsNullOrWhiteSpace(xmlelement.Element(idKey)?.Value))
+                    var keyValue = xmlelement.Element(idKey)?.Value;
+                    if (string.IsNullOrWhiteSpace(keyValue))
                         continue;
                     var rowItem = new RowItem()
                     {
-                        Key = xmlelement.Element(idKey).Value
+                        Key = keyValue
                     };
                     
                     foreach (var c in colMappings)

@@ -914,20 +914,20 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
                 var (insertPicture, picturehash, existingPictureIdTmp) = await CheckPictureInDbAsync(productsImagesIds, contentType, newPictureBinary, debug);
                 existingPictureId = existingPictureIdTmp;
+                RowItem.NewValue altAttribute;
+                RowItem.NewValue titleAttribute;
+                if (importTemplate.EntityType == EntityType.ProductPicture)
+                {
+                    altAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("AltAttribute"));
+                    titleAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("TitleAttribute"));
+                }
+                else
+                {
+                    altAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("PictureAltAttribute"));
+                    titleAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("PictureTitleAttribute"));
+                }
                 if (insertPicture)
                 {
-                    RowItem.NewValue altAttribute;
-                    RowItem.NewValue titleAttribute;
-                    if (importTemplate.EntityType == EntityType.ProductPicture)
-                    {
-                        altAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("AltAttribute"));
-                        titleAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("TitleAttribute"));
-                    }
-                    else
-                    {
-                        altAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("PictureAltAttribute"));
-                        titleAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("PictureTitleAttribute"));
-                    }
                     try
                     {
                         picture = await _pictureService.InsertPictureAsync(newPictureBinary, contentType,
@@ -948,9 +948,6 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                 } else if (existingPictureId > 0)
                 {
                     // Update alt and title attributes
-                    var prefix = importTemplate.EntityType == EntityType.ProductPicture ? "" : "Picture";
-                    var altAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals($"{prefix}AltAttribute"));
-                    var titleAttribute = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals($"{prefix}TitleAttribute"));
                     if(titleAttribute != null || altAttribute != null)
                     {
                         var p = await _pictureService.GetPictureByIdAsync(existingPictureId);
