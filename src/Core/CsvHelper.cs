@@ -11,10 +11,10 @@ public class CsvFileWriter : StreamWriter
     public async Task WriteRowAsync(CsvRow row)
     {
         StringBuilder line = new StringBuilder();
-        bool first1 = true;
+        bool first = true;
         foreach (string value in row)
         {
-            if (!first1)
+            if (!first)
             {
                 line.Append(',');
             }
@@ -35,7 +35,7 @@ public class CsvFileWriter : StreamWriter
                 line.Append(value);
             }
 
-            first1 = false;
+            first = false;
         }
 
         row.LineText = line.ToString();
