@@ -162,7 +162,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
 
                         //проверить, что сертификат сервера не истёк, и прочее
                         if (protocol == "ftps")
-                            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)((sender, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None);
+                            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None;
                     }
 
 
@@ -398,7 +398,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
 
                         //проверить, что сертификат сервера не истёк, и прочее
                         if (protocol == "ftps")
-                            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)((sender, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None);
+                            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None;
                     }
 
 
@@ -680,7 +680,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Helpers
 
                         //проверить, что сертификат сервера не истёк, и прочее
                         if (protocol == "ftps")
-                            ServicePointManager.ServerCertificateValidationCallback = (RemoteCertificateValidationCallback)((sender, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None);
+                            ServicePointManager.ServerCertificateValidationCallback = (sender, certificate, chain, policyErrors) => policyErrors == SslPolicyErrors.None;
                     }
 
                     using (FtpWebResponse response = (FtpWebResponse)await ftpRequest.GetResponseAsync())
