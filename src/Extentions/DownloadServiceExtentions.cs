@@ -41,7 +41,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
             if ((downloadKey == null || string.IsNullOrWhiteSpace(downloadKey.Value)) &&
                (downloadKeyURL == null || string.IsNullOrWhiteSpace(downloadKeyURL.Value)))
             {
-                return ((Download)null, errorMessage);
+                return (null, errorMessage);
             }
  
             var fileBinary = (byte[])null;
@@ -72,7 +72,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
                             if (!fileProvider.FileExists(downloadKey.Value))
                             {
                                 errorMessage += string.Format(" - <span style=\"color: red;\">Error</span> The file '{0}' doesn't exist.", downloadKey.Value);
-                                return ((Download)null, errorMessage);
+                                return (null, errorMessage);
                             }
                             fileBinary = await fileProvider.ReadAllBytesAsync(downloadKey.Value);
                             fileName = $"{fileProvider.GetFileNameWithoutExtension(downloadKey.Value)}{fileProvider.GetFileExtension(downloadKey.Value)}";
@@ -82,7 +82,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
                     {
                         errorMessage = string.Format(" - <span style=\"color: red;\">Error</span> Can't read picture '{0}'. Error '{1}'.", downloadKey.Value, ex.Message);
                         await EngineContext.Current.Resolve<ILogger>().ErrorAsync(string.Format("Error. Can't read the picture '{0}' from the folder.", downloadKey.Value), ex);
-                        return ((Download)null, errorMessage);
+                        return (null, errorMessage);
                     }
                 }
             }
