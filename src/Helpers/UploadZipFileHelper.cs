@@ -98,15 +98,13 @@ public static class UploadZipFileHelper
             errors.Add(" - <span style=\"color: red;\">Error</span> Can't read the file from the folder. Empty parameter 'file'.");
             return null;
         }
-        byte[] data;
         var importManagerSettings = EngineContext.Current.Resolve<ImportManagerSettings>();
         var showDebugInfo = importManagerSettings.showDebugInfo;
         var logger = new ZENDATRALogger(showDebugInfo);
         var fileProvider = EngineContext.Current.Resolve<INopFileProvider>();
         try
         {
-            data = await fileProvider.ReadAllBytesAsync(file);
-            return data;
+            return await fileProvider.ReadAllBytesAsync(file);
         }
         catch (Exception exc)
         {
