@@ -385,8 +385,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                 var serviceScopeFactory = EngineContext.Current.Resolve<IServiceScopeFactory>();
                 using (var scope = serviceScopeFactory.CreateScope())
                 {
-                    var loggerFactory = scope.ServiceProvider.GetRequiredService<ILogger>();
-                    await loggerFactory.ErrorAsync(exc.Message, exc);
+                    var logger = scope.ServiceProvider.GetRequiredService<ILogger>();
+                    await logger.ErrorAsync(exc.Message, exc);
                 }
             }
             catch (Exception exc)
@@ -399,8 +399,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                 var serviceScopeFactory = EngineContext.Current.Resolve<IServiceScopeFactory>();
                 using (var scope = serviceScopeFactory.CreateScope())
                 {
-                    var loggerFactory = scope.ServiceProvider.GetRequiredService<ILogger>();
-                    await loggerFactory.ErrorAsync(exc.Message, exc);
+                    var logger = scope.ServiceProvider.GetRequiredService<ILogger>();
+                    await logger.ErrorAsync(exc.Message, exc);
                 }
             }
         }
