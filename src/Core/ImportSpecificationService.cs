@@ -179,16 +179,16 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                         debug.AppendLine($"    error specificationAttribute == null");
                         break;
                     }
-                    var saoName2 = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("SpecificationAttributeOption"))?.Value;
-                    if (String.IsNullOrWhiteSpace(saoName2))
+                    var optionName = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("SpecificationAttributeOption"))?.Value;
+                    if (String.IsNullOrWhiteSpace(optionName))
                     {
                         debug.AppendLine($"    error - this feed file must have the column Specification Attribute Option Name");
                         break;
                     }
-                    var specificationAttributeOption = (await GetSpecificationAttributeOptionsAsync(entity.Id)).FirstOrDefault(so => so.Name.Equals(saoName2, StringComparison.InvariantCultureIgnoreCase));
+                    var specificationAttributeOption = (await GetSpecificationAttributeOptionsAsync(entity.Id)).FirstOrDefault(so => so.Name.Equals(optionName, StringComparison.InvariantCultureIgnoreCase));
                     if (specificationAttributeOption == null)
                     {
-                        if (int.TryParse(saoName2, out int saoId))
+                        if (int.TryParse(optionName, out int saoId))
                         {
                             specificationAttributeOption = (await GetSpecificationAttributeOptionsAsync(entity.Id)).FirstOrDefault(s => s.Id == saoId);
                         }
