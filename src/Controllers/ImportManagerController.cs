@@ -148,10 +148,10 @@ namespace MelveVo.Plugin.Feed.ImportManager.Controllers
             }
 
             var time = new List<string>();
-            var formValue2 = form["shedulesettings_time"];
-            if (!string.IsNullOrEmpty(formValue2))
+            var timeFormValue = form["shedulesettings_time"];
+            if (!string.IsNullOrEmpty(timeFormValue))
             {
-                var timeValue = formValue2.ToString();
+                var timeValue = timeFormValue.ToString();
                 var timeArr = timeValue.Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries);
                 foreach (var timeItem in timeArr)
                     if (!String.IsNullOrWhiteSpace(timeItem))
