@@ -252,13 +252,13 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
             // Find language by Name or Culture
             var allLanguages = await _languageService.GetAllLanguagesAsync(true);
-            var language2 = allLanguages.FirstOrDefault(l => l.Name.Equals(languageKey.Value, StringComparison.InvariantCultureIgnoreCase));
-            if(language2 == null)
+            var languageByNameOrCulture = allLanguages.FirstOrDefault(l => l.Name.Equals(languageKey.Value, StringComparison.InvariantCultureIgnoreCase));
+            if(languageByNameOrCulture == null)
             {
-                language2 = allLanguages.FirstOrDefault(l => l.LanguageCulture.Equals(languageKey.Value, StringComparison.InvariantCultureIgnoreCase));
+                languageByNameOrCulture = allLanguages.FirstOrDefault(l => l.LanguageCulture.Equals(languageKey.Value, StringComparison.InvariantCultureIgnoreCase));
             }
 
-            if (language2 == null)
+            if (languageByNameOrCulture == null)
             {
                 errorMessage = "Wrong Language Value = " + languageKey.Value;
                 row.LanguageId = 0;
@@ -266,8 +266,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
             }
 
 
-            row.LanguageId = language2.Id;
-            return (language2.Id, errorMessage);
+            row.LanguageId = languageByNameOrCulture.Id;
+            return (languageByNameOrCulture.Id, errorMessage);
             
         }
 
