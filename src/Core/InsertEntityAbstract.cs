@@ -845,10 +845,10 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
             foreach (var tmlwholeKey in tmpKeys)
             {
-                var (tmpProdcts, tmpValue) = await GetProductsAsync(importTemplate.ProductKey, tmlwholeKey);
-                if (!string.IsNullOrEmpty(tmpValue))
+                var (tmpProdcts, tmpErrorMessage) = await GetProductsAsync(importTemplate.ProductKey, tmlwholeKey);
+                if (!string.IsNullOrEmpty(tmpErrorMessage))
                 {
-                    debug.AppendLine($" value={tmlwholeKey}, errorMessage={tmpValue}");
+                    debug.AppendLine($" value={tmlwholeKey}, errorMessage={tmpErrorMessage}");
                 }
                 if (tmpProdcts != null)
                     foreach (var tmppropduct in tmpProdcts)
@@ -1221,11 +1221,11 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
             if (changed)
             {
-                var isLimitedToStores = existingAclRecords.Any();
-                if (entity.SubjectToAcl != isLimitedToStores)
+                var isSubjectToAcl = existingAclRecords.Any();
+                if (entity.SubjectToAcl != isSubjectToAcl)
                 {
                     debug.AppendLine($"   Updated new values.");
-                    entity.SubjectToAcl = isLimitedToStores;
+                    entity.SubjectToAcl = isSubjectToAcl;
                 }
                 else
                 {
