@@ -13,7 +13,7 @@ using Nop.Web.Areas.Admin.Controllers;
 namespace MelveVo.Plugin.Feed.ImportManager.Controllers
 {
     /// <summary>
-    /// The plug-in's settings page (PLG: GetConfigurationPageUrl and the "Configure" menu item)
+    /// The plug-in's settings page (GetConfigurationPageUrl and the "Configure" menu item)
     /// </summary>
     public class ImportManagerSettingsController : BaseAdminController
     {
