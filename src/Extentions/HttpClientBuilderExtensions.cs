@@ -11,7 +11,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Extentions
         /// Accepts for the <see cref="IHttpClientBuilder" /> only the server certificates that pass the SSL checks.
         /// </summary>
         /// <param name="httpClientBuilder">The <see cref="IHttpClientBuilder" /> to configure.</param>
-        public static void WithIgnoreSSL(this IHttpClientBuilder httpClientBuilder)
+        public static void WithSslCertificateValidation(this IHttpClientBuilder httpClientBuilder)
         {
             httpClientBuilder.ConfigurePrimaryHttpMessageHandler(provider =>
                     new HttpClientHandler
