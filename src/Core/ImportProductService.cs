@@ -1112,29 +1112,29 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                     }
                                 }
                                 
-                                var displayOrderInt = 0;
-                                var displayOrder = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("AttributeTypeId"))?.Value;
-                                if (!string.IsNullOrWhiteSpace(displayOrder) && !int.TryParse(displayOrder, out displayOrderInt))
+                                var attributeTypeId = 0;
+                                var attributeType = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("AttributeTypeId"))?.Value;
+                                if (!string.IsNullOrWhiteSpace(attributeType) && !int.TryParse(attributeType, out attributeTypeId))
                                 {
-                                    switch (displayOrder)
+                                    switch (attributeType)
                                     {
                                         case "Option":
-                                            displayOrderInt = (int)SpecificationAttributeType.Option;
+                                            attributeTypeId = (int)SpecificationAttributeType.Option;
                                             break;
                                         case "CustomText":
-                                            displayOrderInt = (int)SpecificationAttributeType.CustomText;
+                                            attributeTypeId = (int)SpecificationAttributeType.CustomText;
                                             break;
                                         case "CustomHtmlText":
-                                            displayOrderInt = (int)SpecificationAttributeType.CustomHtmlText;
+                                            attributeTypeId = (int)SpecificationAttributeType.CustomHtmlText;
                                             break;
                                         case "Hyperlink":
-                                            displayOrderInt = (int)SpecificationAttributeType.Hyperlink;
+                                            attributeTypeId = (int)SpecificationAttributeType.Hyperlink;
                                             break;
                                     }
                                 }
                                 var sao = (await _specificationAttributeService.GetSpecificationAttributeOptionsBySpecificationAttributeAsync(sa.Id)).FirstOrDefault();
                                 var optionName = row.NewValues.FirstOrDefault(p => p.DestinationId.Equals("SpecificationAttributeOption"))?.Value;
-                                if (displayOrderInt == (int)SpecificationAttributeType.Option)
+                                if (attributeTypeId == (int)SpecificationAttributeType.Option)
                                 {
                                     if (string.IsNullOrWhiteSpace(optionName))
                                     {
@@ -1205,17 +1205,17 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                 (importEntity, errorMessage) = await UpdatePropertiesAsync(importTemplate, psa, row);
                                 psa.SpecificationAttributeOptionId = sao.Id;
                                 psa.ProductId = product.Id;
-                                psa.AttributeTypeId = displayOrderInt;
+                                psa.AttributeTypeId = attributeTypeId;
 
                                 if (psa.Id == 0)
                                 {
                                     await _specificationAttributeService.InsertProductSpecificationAttributeAsync(psa);
-                                    debug.AppendLine($"    added SpecificationAttributeOption - SpecificationAttribute Id={sao.Id} ({sao.Name}), attributeTypeId={displayOrderInt}, Option={sao.Id} ({sao.Name})");
+                                    debug.AppendLine($"    added SpecificationAttributeOption - SpecificationAttribute Id={sao.Id} ({sao.Name}), attributeTypeId={attributeTypeId}, Option={sao.Id} ({sao.Name})");
                                 }
                                 else
                                 {
                                     await _specificationAttributeService.UpdateProductSpecificationAttributeAsync(psa);
-                                    debug.AppendLine($"    updated SpecificationAttributeOption - SpecificationAttribute Id={sao.Id} ({sao.Name}), attributeTypeId={displayOrderInt}, Option={sao.Id} ({sao.Name})");
+                                    debug.AppendLine($"    updated SpecificationAttributeOption - SpecificationAttribute Id={sao.Id} ({sao.Name}), attributeTypeId={attributeTypeId}, Option={sao.Id} ({sao.Name})");
                                 }
                                 importEntity = true;
                             }
