@@ -1974,14 +1974,14 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                         int.TryParse(displayOrder.Value, out displayOrderInt);
                                     }
 
-                                    var updateDownload = true;
+                                    var removeOldValues = true;
                                     foreach (var linkedProduct in products)
                                     {
                                         RelatedProduct relatedProduct = null;
-                                        if (importTemplate.RemoveOldValues & updateDownload)
+                                        if (importTemplate.RemoveOldValues & removeOldValues)
                                         {
                                             await RemoveRelatedProductsAsync(product, debug);
-                                            updateDownload = false;
+                                            removeOldValues = false;
                                         }
                                         relatedProduct = (await _productService.GetRelatedProductsByProductId1Async(product.Id, true)).FirstOrDefault(p => p.ProductId2 == linkedProduct.Id);
                                         if (relatedProduct == null)
@@ -2036,14 +2036,14 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                 }
                                 else
                                 {
-                                    var updateDownload = true;
+                                    var removeOldValues = true;
                                     foreach (var linkedProduct in products)
                                     {
                                         CrossSellProduct crossSellProduct = null;
-                                        if (importTemplate.RemoveOldValues & updateDownload)
+                                        if (importTemplate.RemoveOldValues & removeOldValues)
                                         {
                                             await RemoveCrossSellProductsAsync(product, debug);
-                                            updateDownload = false;
+                                            removeOldValues = false;
                                         }
                                         crossSellProduct = (await _productService.GetCrossSellProductsByProductId1Async(product.Id, true)).FirstOrDefault(p => p.ProductId2 == linkedProduct.Id);
                                         if (crossSellProduct == null)
