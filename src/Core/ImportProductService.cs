@@ -1102,8 +1102,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                     int saId;
                                     if (int.TryParse(saname, out saId))
                                     {
-                                        var pas = await GetSpecificationAttributesAsync();
-                                        sa = pas.FirstOrDefault(s => s.Id == saId);
+                                        var all = await GetSpecificationAttributesAsync();
+                                        sa = all.FirstOrDefault(s => s.Id == saId);
                                     }
                                     if (sa == null)
                                     {
