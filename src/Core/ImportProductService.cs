@@ -750,18 +750,18 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                         {
                                             if (discounts.Any())
                                             {
-                                                var updateDiscount2 = await RemoveDiscountsAsync(product, debug);
+                                                var updateDiscount = await RemoveDiscountsAsync(product, debug);
                                                 foreach (var discount in discounts)
                                                 {
                                                     if (await _productService.GetDiscountAppliedToProductAsync(product.Id, discount.Id) == null)
                                                     {
-                                                        updateDiscount2 = true;
+                                                        updateDiscount = true;
                                                         await _productService.InsertDiscountProductMappingAsync(new DiscountProductMapping { EntityId = product.Id, DiscountId = discount.Id });
                                                         importEntity = true;
                                                         debug.AppendLine($"    added the discount - Id={discount.Id}, name={discount.Name}");
                                                     }
                                                 }
-                                                if (updateDiscount2)
+                                                if (updateDiscount)
                                                 {
                                                     await _productService.UpdateHasDiscountsAppliedAsync(product);
                                                 }
@@ -1375,7 +1375,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                             pav.PictureId = pictureId;
                                             debug.AppendLine($"    added associated picture.Id='{pictureId}'");
                                         }
-                                        var (picture3, errorMessage4) = await ImportOnePictureAsync(importTemplate, row, "", pav.ImageSquaresPictureId, "ImageSquaresPicture");
+                                        var (imageSquaresPicture, errorMessage4) = await ImportOnePictureAsync(importTemplate, row, "", pav.ImageSquaresPictureId, "ImageSquaresPicture");
                                         errorMessage = errorMessage4;
                                         if (!string.IsNullOrWhiteSpace(errorMessage4))
                                         {
@@ -1383,7 +1383,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                         }
                                         else
                                         {
-                                            if (picture3 != null)
+                                            if (imageSquaresPicture != null)
                                             {
                                                 if (pav.ImageSquaresPictureId != 0)
                                                 {
@@ -1391,8 +1391,8 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
                                                     if (picture2 != null)
                                                         await _pictureService.DeletePictureAsync(picture2);
                                                 }
-                                                pav.ImageSquaresPictureId = picture3.Id;
-                                                debug.AppendLine($"    created imageSquaresPicture.Id='{picture3.Id}'");
+                                                pav.ImageSquaresPictureId = imageSquaresPicture.Id;
+                                                debug.AppendLine($"    created imageSquaresPicture.Id='{imageSquaresPicture.Id}'");
                                             }
                                             if (pav.Id == 0)
                                             {
