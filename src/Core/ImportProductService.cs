@@ -51,7 +51,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
         private IList<int> keptPictures = new List<int>();
         private IList<int> deletedCategories = new List<int>();
         private IList<int> deletedManufacturers = new List<int>();
-        private IList<int> existingProductsIds = new List<int>();
+        private IList<int> oldValuesRemovedProductIds = new List<int>();
         #endregion
 
         #region Ctor
@@ -178,24 +178,24 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
         private async Task RemoveRelatedProductsAsync(Product product, StringBuilder debug)
         {
-            if (!existingProductsIds.Any(p => p == product.Id))
+            if (!oldValuesRemovedProductIds.Any(p => p == product.Id))
             {
                 var relatedProducts = await _productService.GetRelatedProductsByProductId1Async(product.Id, true);
                 foreach (var relatedProduct in relatedProducts)
                     await _productService.DeleteRelatedProductAsync(relatedProduct);
-                existingProductsIds.Add(product.Id);
+                oldValuesRemovedProductIds.Add(product.Id);
             }
             debug.AppendLine("    old Related Products were removed.");
         }
 
         private async Task RemoveCrossSellProductsAsync(Product product, StringBuilder debug)
         {
-            if (!existingProductsIds.Any(p => p == product.Id))
+            if (!oldValuesRemovedProductIds.Any(p => p == product.Id))
             {
                 var crossSellProducts = await _productService.GetCrossSellProductsByProductId1Async(product.Id, true);
                 foreach (var crossSellProduct in crossSellProducts)
                     await _productService.DeleteCrossSellProductAsync(crossSellProduct);
-                existingProductsIds.Add(product.Id);
+                oldValuesRemovedProductIds.Add(product.Id);
             }
             debug.AppendLine("    old Cross-Sell Products were removed.");
         }
@@ -223,12 +223,12 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
 
         private async Task RemoveTagsAsync(Product product, StringBuilder debug)
         {
-            if (!existingProductsIds.Any(p => p == product.Id))
+            if (!oldValuesRemovedProductIds.Any(p => p == product.Id))
             {
                 var productTagMappingRepository = EngineContext.Current.Resolve<Nop.Data.IRepository<ProductProductTagMapping>>();
                 await productTagMappingRepository.DeleteAsync(productTagMappingRepository.Table.Where(m => m.ProductId == product.Id).ToList());
                 await _productService.UpdateProductAsync(product);
-                existingProductsIds.Add(product.Id);
+                oldValuesRemovedProductIds.Add(product.Id);
             }
             debug.AppendLine("    old tag mappings were removed.");
         }
@@ -448,7 +448,7 @@ namespace MelveVo.Plugin.Feed.ImportManager.Core
             keptPictures = new List<int>();
             deletedCategories = new List<int>();
             deletedManufacturers = new List<int>();
-            existingProductsIds = new List<int>();
+            oldValuesRemovedProductIds = new List<int>();
             base.ClearVariables();
         }
         /// <summary>
